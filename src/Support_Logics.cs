@@ -19,7 +19,7 @@ namespace CB_Tool
 
         public Support_Logics()
         {
-            this.DynamicBlockPath = @"P:\Acad-Data\Airport_Symbols\Standard\BrilaRex\Block library\BrilaRexSupport\SupportDynamic";
+            this.DynamicBlockPath = !string.IsNullOrEmpty(Properties.Settings.Default.BlockPath) ? Properties.Settings.Default.BlockPath : @"P:\Acad-Data\Airport_Symbols\Standard\BrilaRex\Block library\BrilaRexSupport\SupportDynamic";
             this.StaticBlockPath = @"P:\Acad-Data\Airport_Symbols\Standard\BrilaRex\Block library\BrilaRexSupport\SupportStatic";
             this.StandardDynamicSupportFileName = @"DYN_CB_SUP_2C_W1100";
             this.StandardDynamicSupportBlockName = @"CB_SUP_2C_W1100";

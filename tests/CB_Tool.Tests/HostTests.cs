@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using CB_Tool.Properties;
+using Xunit;
+
+namespace CB_Tool.Tests
+{
+    /// <summary>
+    /// Runs the host's entry on the sample drawing with commands on standard input. One class, so
+    /// the console is never shared; the user settings are put back after each test.
+    /// </summary>
+    public class HostTests : IDisposable
+    {
+        static readonly string Stubs = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs"));
+        const string AllHandles = "20 21 22 23 24 25";
+        readonly string blockPath = Settings.Default.BlockPath;
+        readonly double floor = Settings.Default.Floor;
+
+        public void Dispose()
+        {
+            Settings.Default.BlockPath = blockPath;
+            Settings.Default.Floor = floor;
+            Settings.Default.Save();
+        }
+
+        static string Run(string input)
+        {
+            TextReader keyboard = Console.In;
+            TextWriter screen = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetIn(new StringReader(input));
+            Console.SetOut(output);
+            try
+            {
+                Host.Program.Main(new[] { Path.Combine(Stubs, "Conveyors.dwg") });
+            }
+            finally
+            {
+                Console.SetIn(keyboard);
+                Console.SetOut(screen);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void CbsPlacesSupportsAtStraightJoints()
+        {
+            Settings.Default.BlockPath = Path.Combine(Stubs, "Library");
+
+            string output = Run("CBS\n" + AllHandles + "\n0\n");
+
+            Assert.Contains("connector pairs : 3", output);
+            Assert.Contains("CB_SUP_2C_W1100 (3000,0,0) Height_1=1600 Height_2=1600 Bracket_L1-A_Pos=1210 Baseplate_1=STD", output);
+            Assert.Contains("CB_SUP_CROSS-BRACE_045x140_CABLE (3000,-590,1400) Length=1100", output);
+            Assert.Contains("CB_SUP_2C_W1100 (6020,0,0)", output);
+            Assert.Equal(2, output.Split("CB_SUP_2C_W1100 (").Length - 1);
+        }
+
+        [Fact]
+        public void CbsSavesTheFloorAndBlankTakesIt()
+        {
+            Settings.Default.BlockPath = Path.Combine(Stubs, "Library");
+
+            string output = Run("CBS\n" + AllHandles + "\n1000.7\nCBS\n" + AllHandles + "\n\n");
+
+            Assert.Equal(1000, Settings.Default.Floor);
+            Assert.Contains("CB_SUP_2C_W1100 (3000,0,1000) Height_1=600 Height_2=600", output);
+            Assert.Equal(4, output.Split(",1000) Height_1=600 Height_2=600").Length - 1);
+            Assert.DoesNotContain("CROSS-BRACE", output);
+        }
+
+        [Fact]
+        public void CbsWithoutTheLibraryStops()
+        {
+            Settings.Default.BlockPath = "";
+
+            Assert.Contains("loading CB_SUP_2C_W1100 failed.", Run("CBS\n" + AllHandles + "\n0\n"));
+        }
+
+        [Fact]
+        public void PointsWithoutConnectorXmlAreSkipped()
+        {
+            Run("");
+            Database db = HostApplicationServices.WorkingDatabase;
+            using (Transaction transaction = db.TransactionManager.StartTransaction())
+            {
+                ObjectId frame = ((BlockTableRecord)transaction.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
+                    .First(id => (transaction.GetObject(id, OpenMode.ForRead) as BlockReference)?.Name == "CB_FRAME");
+
+                Assert.Empty(MechanicalConnector.ParseMechanicalConnectors(frame));
+                Assert.False(Block_Analyser.TryParseCBInfo(frame, out CB_Info info));
+            }
+        }
+    }
+}
