@@ -104,12 +104,17 @@ namespace CB_Tool
         }
         bool tryInclinedInsertion(Clause clause,out ObjectId id)
         {
-            id = ObjectId.Null;
-            return false;
+            return tryStandardInsertion(clause, out id);
         }
+
+        /// <summary>
+        /// Stores the clause's folder as the block library path, which lasts to the next run.
+        /// </summary>
         bool trySetBlockpath(Clause clause)
         {
-            return false;
+            CB_Tool.Properties.Settings.Default.BlockPath = (string)clause.Values[1];
+            CB_Tool.Properties.Settings.Default.Save();
+            return true;
         }
 
     }

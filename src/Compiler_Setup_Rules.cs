@@ -16,9 +16,9 @@ namespace CB_Tool
             // Add your rules here with compiler.AddClauseRule(...) calls.
             compiler.AddClauseRule(new ClauseRule("standard").AddTokenRule(new TokenRule(typeof(int), null)));
             // Three tokens: an int, then a sign string that must be + or -, then another int.
-            compiler.AddClauseRule(new ClauseRule("inclinded").AddTokenRule(new TokenRule(typeof(int), null)).AddTokenRule(new TokenRule(typeof(string), x => x=="+" || x=="-")).AddTokenRule(new TokenRule(typeof(int), null)));
+            compiler.AddClauseRule(new ClauseRule("inclined").AddTokenRule(new TokenRule(typeof(int), null)).AddTokenRule(new TokenRule(typeof(string), x => x=="+" || x=="-")).AddTokenRule(new TokenRule(typeof(int), null)));
             // Expects the literal word path, in any case, followed by any string.
-            new ClauseRule("set-path").AddTokenRule(new TokenRule(typeof(string),x=>string.Equals( x, "path", StringComparison.CurrentCultureIgnoreCase ))).AddTokenRule(new TokenRule(typeof(string), null));
+            compiler.AddClauseRule(new ClauseRule("set-path").AddTokenRule(new TokenRule(typeof(string),x=>string.Equals( x, "path", StringComparison.CurrentCultureIgnoreCase ))).AddTokenRule(new TokenRule(typeof(string), null)));
         }
     }
 }

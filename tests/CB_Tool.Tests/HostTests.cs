@@ -80,6 +80,35 @@ namespace CB_Tool.Tests
         }
 
         [Fact]
+        public void CbbStandardPrintsConnectorsAndBlankRepeatsIt()
+        {
+            string output = Run("CBB\nstandard 1\n20\n\n21\n*Cancel*\n");
+
+            Assert.Equal(2, output.Split("Direction : Out\nPosition : (3000,0,0)").Length - 1);
+        }
+
+        [Fact]
+        public void CbbInclinedPrintsConnectorsAndRefusesABadSign()
+        {
+            string output = Run("CBB\ninclined 1 + 2\n22\ninclined 1 * 2\n*Cancel*\n");
+
+            Assert.Contains("Direction : Out\nPosition : (3000,0,0)", output);
+            Assert.Contains("Argument 2 '*' of 'inclined' is not accepted.", output);
+        }
+
+        [Fact]
+        public void CbbSetPathIsWhereCbsFindsItsBlocks()
+        {
+            string library = Path.Combine(Stubs, "Library");
+            Settings.Default.BlockPath = "";
+
+            string output = Run("CBB\nset-path path \"" + library + "\"\n*Cancel*\nCBS\n" + AllHandles + "\n0\n");
+
+            Assert.Equal(library, Settings.Default.BlockPath);
+            Assert.Contains("CB_SUP_2C_W1100 (3000,0,0)", output);
+        }
+
+        [Fact]
         public void PointsWithoutConnectorXmlAreSkipped()
         {
             Run("");
