@@ -126,12 +126,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (element.Name == "Insert")
             {
-                double[] numbers = ((string)element.Attribute("Transform")).Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
-                owner.AppendEntity(new BlockReference(new Point3d(), blockTable[(string)element.Attribute("Block")]) { BlockTransform = new Matrix3d(numbers) });
+                owner.AppendEntity(new BlockReference(new Point3d(), blockTable[(string)element.Attribute("Block")]) { BlockTransform = new Matrix3d(Numbers(element, "Transform")) });
             }
             else if (element.Name == "Point")
             {
-                double[] xyz = ((string)element.Attribute("Position")).Split(',').Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+                double[] xyz = Numbers(element, "Position");
                 DBPoint point = new DBPoint(new Point3d(xyz[0], xyz[1], xyz[2]));
                 owner.AppendEntity(point);
                 foreach (XElement record in element.Elements("Xrecord"))
@@ -142,6 +141,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     ((DBDictionary)point.ExtensionDictionary.Object).SetAt((string)record.Attribute("Key"), xrecord);
                 }
             }
+        }
+
+        /// <summary>The attribute's numbers, separated by spaces or commas.</summary>
+        static double[] Numbers(XElement element, string attribute)
+        {
+            return ((string)element.Attribute(attribute)).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
         }
     }
 
