@@ -69,7 +69,7 @@ namespace CB_Tool
             {
                 Point3d xPosition = x.Position.TransformBy(matrixMapping[x]);
                 Point3d yPosition = y.Position.TransformBy(matrixMapping[y]);
-                return xPosition.DistanceTo(p) > yPosition.DistanceTo(p) ? 1 : -1;
+                return xPosition.DistanceTo(p).CompareTo(yPosition.DistanceTo(p));
             };
         }
     }

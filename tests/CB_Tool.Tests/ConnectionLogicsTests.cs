@@ -26,5 +26,24 @@ namespace CB_Tool.Tests
             Assert.Same(outA, pair.Item1);
             Assert.Same(inNear, pair.Item2);
         }
+
+        [Fact]
+        public void PairsEveryJointWhenConnectorsLieAtEqualDistances()
+        {
+            // Seventeen joints on a line, eight each side of the first out connector, so
+            // distances tie.
+            var outs = new Dictionary<MechanicalConnector, Matrix3d>();
+            var ins = new Dictionary<MechanicalConnector, Matrix3d>();
+            foreach (int k in new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, -1, -2, -3, -4, -5, -6, -7, -8 })
+            {
+                outs.Add(At(3000 * k), Matrix3d.Identity);
+                ins.Add(At(3000 * k), Matrix3d.Identity);
+            }
+
+            var pairs = new ConnectionLogics(outs, ins).FindConnectedConnectors();
+
+            Assert.Equal(17, pairs.Count);
+            Assert.All(pairs, pair => Assert.Equal(pair.Item1.Position, pair.Item2.Position));
+        }
     }
 }
