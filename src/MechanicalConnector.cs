@@ -39,6 +39,9 @@ namespace CB_Tool
     /// </summary>
     public class MechanicalConnector : BaseConnector
     {
+        // A serializer built with extra types generates a new assembly each time, so one is kept.
+        static XmlSerializer connectorSerializer;
+
         /// <summary>
         /// Set from the host DBPoint after deserialization, in block-definition coordinates.
         /// </summary>
@@ -78,7 +81,7 @@ namespace CB_Tool
                     // The extra type lets XML tagged as MechanicalConnector be read through the
                     // BaseConnector root. XML that yields a plain BaseConnector fails the cast
                     // below, and that point is skipped.
-                    XmlSerializer serializer = new XmlSerializer(typeof(BaseConnector), extraTypes);
+                    XmlSerializer serializer = connectorSerializer ?? (connectorSerializer = new XmlSerializer(typeof(BaseConnector), extraTypes));
 
                     foreach (ObjectId entId in blockDef)
                     {

@@ -122,5 +122,22 @@ namespace CB_Tool.Tests
                 Assert.False(Block_Analyser.TryParseCBInfo(frame, out CB_Info info));
             }
         }
+
+        [Fact]
+        public void ParsingConnectorsAgainBuildsNoNewSerializer()
+        {
+            Run("");
+            Database db = HostApplicationServices.WorkingDatabase;
+            ObjectId conveyor;
+            using (Transaction transaction = db.TransactionManager.StartTransaction())
+                conveyor = ((BlockTableRecord)transaction.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
+                    .First(id => (transaction.GetObject(id, OpenMode.ForRead) as BlockReference)?.Name == "CB_STRAIGHT_3000");
+            Func<int> generated = () => AppDomain.CurrentDomain.GetAssemblies().Count(a => a.GetName().Name == "Microsoft.GeneratedCode");
+            MechanicalConnector.ParseMechanicalConnectors(conveyor);
+            int before = generated();
+
+            Assert.Equal(2, MechanicalConnector.ParseMechanicalConnectors(conveyor).Count);
+            Assert.Equal(before, generated());
+        }
     }
 }
