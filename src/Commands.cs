@@ -182,6 +182,11 @@ namespace CB_Tool
                         {
                             string braceFilePath = System.IO.Path.Combine(sl.DynamicBlockPath, sl.StandardDynamicBraceFileName + ".dwg");
                             Autodesk.AutoCAD.DatabaseServices.ObjectId brace =sl.LoadBlockDefinition(sl.StandardDynamicBraceBlockName, braceFilePath);
+                            if(brace == Autodesk.AutoCAD.DatabaseServices.ObjectId.Null)
+                            {
+                                User_Handler.WriteLine(string.Format("loading {0} failed.", sl.StandardDynamicBraceBlockName));
+                                continue;
+                            }
                             matrix = Matrix_Functions.Matrix_Handler.FlattenMatrixByX(inConnectorMap[inConnector]);
                             m = Matrix3d.Displacement(new Vector3d(0, -590, -100));
                             matrix = matrix.PostMultiplyBy(m);
