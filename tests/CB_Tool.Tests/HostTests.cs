@@ -44,6 +44,16 @@ namespace CB_Tool.Tests
             return output.ToString();
         }
 
+        /// <summary>Opens the sample drawing and returns the first reference of the block.</summary>
+        static ObjectId OpenSampleAndFind(string blockName)
+        {
+            Run("");
+            Database db = HostApplicationServices.WorkingDatabase;
+            using (Transaction transaction = db.TransactionManager.StartTransaction())
+                return ((BlockTableRecord)transaction.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
+                    .First(id => (transaction.GetObject(id, OpenMode.ForRead) as BlockReference)?.Name == blockName);
+        }
+
         [Fact]
         public void CbsPlacesSupportsAtStraightJoints()
         {
@@ -111,27 +121,16 @@ namespace CB_Tool.Tests
         [Fact]
         public void PointsWithoutConnectorXmlAreSkipped()
         {
-            Run("");
-            Database db = HostApplicationServices.WorkingDatabase;
-            using (Transaction transaction = db.TransactionManager.StartTransaction())
-            {
-                ObjectId frame = ((BlockTableRecord)transaction.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
-                    .First(id => (transaction.GetObject(id, OpenMode.ForRead) as BlockReference)?.Name == "CB_FRAME");
+            ObjectId frame = OpenSampleAndFind("CB_FRAME");
 
-                Assert.Empty(MechanicalConnector.ParseMechanicalConnectors(frame));
-                Assert.False(Block_Analyser.TryParseCBInfo(frame, out CB_Info info));
-            }
+            Assert.Empty(MechanicalConnector.ParseMechanicalConnectors(frame));
+            Assert.False(Block_Analyser.TryParseCBInfo(frame, out CB_Info info));
         }
 
         [Fact]
         public void ParsingConnectorsAgainBuildsNoNewSerializer()
         {
-            Run("");
-            Database db = HostApplicationServices.WorkingDatabase;
-            ObjectId conveyor;
-            using (Transaction transaction = db.TransactionManager.StartTransaction())
-                conveyor = ((BlockTableRecord)transaction.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
-                    .First(id => (transaction.GetObject(id, OpenMode.ForRead) as BlockReference)?.Name == "CB_STRAIGHT_3000");
+            ObjectId conveyor = OpenSampleAndFind("CB_STRAIGHT_3000");
             Func<int> generated = () => AppDomain.CurrentDomain.GetAssemblies().Count(a => a.GetName().Name == "Microsoft.GeneratedCode");
             MechanicalConnector.ParseMechanicalConnectors(conveyor);
             int before = generated();
