@@ -15,7 +15,7 @@ namespace CB_Tool
         /// across entries so that a blank entry can repeat the last clause.
         /// </summary>
         [CommandMethod("CBB")]
-        public void cmdHello()
+        public void cmdCbb()
         {
             String command;
             Command_Execution ce = new Command_Execution();

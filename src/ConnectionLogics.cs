@@ -7,12 +7,12 @@ namespace CB_Tool
 {
     public class ConnectionLogics
     {
-        Dictionary<MechanicalConnector, Matrix3d> outMatrix;
-        Dictionary<MechanicalConnector, Matrix3d> inMatrix;
+        Dictionary<MechanicalConnector, Matrix3d> outConnectorMap;
+        Dictionary<MechanicalConnector, Matrix3d> inConnectorMap;
         public ConnectionLogics(Dictionary<MechanicalConnector, Matrix3d> outConnectorMatrixMapping, Dictionary<MechanicalConnector, Matrix3d> inConnectorMatrixMapping)
         {
-            this.outMatrix = outConnectorMatrixMapping;
-            this.inMatrix = inConnectorMatrixMapping;
+            this.outConnectorMap = outConnectorMatrixMapping;
+            this.inConnectorMap = inConnectorMatrixMapping;
         }
 
         /// <summary>
@@ -25,24 +25,24 @@ namespace CB_Tool
         {
             List<Tuple<MechanicalConnector, MechanicalConnector>> result=new List<Tuple<MechanicalConnector, MechanicalConnector>>();
 
-            List<MechanicalConnector> outConnectors=outMatrix.Keys.ToList();
-            List<MechanicalConnector> inConnectors = inMatrix.Keys.ToList();
+            List<MechanicalConnector> outConnectors=outConnectorMap.Keys.ToList();
+            List<MechanicalConnector> inConnectors = inConnectorMap.Keys.ToList();
 
             if (outConnectors.Count > 0)
             {
                 MechanicalConnector first=outConnectors.First();
-                Point3d startingPoint=first.Position.TransformBy(outMatrix[first]);
-                outConnectors.Sort(DistanceToPoint(startingPoint, outMatrix));
-                inConnectors.Sort(DistanceToPoint(startingPoint, inMatrix));
+                Point3d startingPoint=first.Position.TransformBy(outConnectorMap[first]);
+                outConnectors.Sort(DistanceToPoint(startingPoint, outConnectorMap));
+                inConnectors.Sort(DistanceToPoint(startingPoint, inConnectorMap));
 
                 foreach (MechanicalConnector outConnector in outConnectors)
                 {
-                    Point3d outPoint = outConnector.Position.TransformBy(outMatrix[outConnector]);
+                    Point3d outPoint = outConnector.Position.TransformBy(outConnectorMap[outConnector]);
                     MechanicalConnector connectedIn=null;
 
                     foreach (MechanicalConnector inConnector in inConnectors)
                     {
-                        if (inConnector.Position.TransformBy(inMatrix[inConnector]).DistanceTo(outPoint) < 300.0)
+                        if (inConnector.Position.TransformBy(inConnectorMap[inConnector]).DistanceTo(outPoint) < 300.0)
                         {
                             result.Add(new Tuple<MechanicalConnector, MechanicalConnector>(outConnector, inConnector));
                             connectedIn = inConnector;
