@@ -22,14 +22,12 @@ namespace CB_Tool
                 {
                     if (!(transaction.GetObject(id, OpenMode.ForRead) is BlockReference br))
                         return false;
-                    Matrix3d matrix = br. BlockTransform;
-                    info.matrix = matrix;
+                    info.matrix = br.BlockTransform;
                     info.connectors.AddRange(MechanicalConnector.ParseMechanicalConnectors(id));
                     
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string message=ex.Message;
                     return false;
                 }
                 finally

@@ -43,7 +43,7 @@ namespace CB_Tool
             {
                 // The default is the floor height saved by the previous run.
                 bool gotFloorHeight = User_Handler.TryGetDouble(new Autodesk.AutoCAD.EditorInput.PromptDoubleOptions("Please specify the floor height : ") { DefaultValue = CB_Tool.Properties.Settings.Default.Floor }, out double? floorHeight);
-                if(gotFloorHeight && floorHeight.HasValue && floorHeight.HasValue)
+                if(gotFloorHeight && floorHeight.HasValue)
                 {
                     // The height is truncated before it is saved and used. For example, 1234.7
                     // becomes 1234.
@@ -142,10 +142,10 @@ namespace CB_Tool
                         Autodesk.AutoCAD.DatabaseServices.ObjectId support=Block_Functions.Block_Handler.InsertBlockReference(supportBlockId, matrix);
 
                         //now set visibility and dynamic properties
-                        Block_Functions.Block_Handler.SetDynamicProperty(support, "Height_1", (double)((int)(Math.Abs(relativeHeight) + 100)));
+                        Block_Functions.Block_Handler.SetDynamicProperty(support, "Height_1", (int)(Math.Abs(relativeHeight) + 100));
                         // Both legs get the same height: the absolute drop plus 100, truncated to
                         // whole units. For example, a drop of 1500.6 gives 1600.
-                        Block_Functions.Block_Handler.SetDynamicProperty(support, "Height_2", (double)((int)(Math.Abs(relativeHeight) + 100)));
+                        Block_Functions.Block_Handler.SetDynamicProperty(support, "Height_2", (int)(Math.Abs(relativeHeight) + 100));
 
                         Block_Functions.Block_Handler.SetVisibilityProperty(support, "Baseplate_1", "STD");
                         Block_Functions.Block_Handler.SetVisibilityProperty(support, "Baseplate_2", "STD");

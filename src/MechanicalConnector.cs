@@ -104,9 +104,8 @@ namespace CB_Tool
                                 mcd.Position = dbPoint.Position;
                                 mcds.Add(mcd);
                             }
-                            catch(Exception exe)
+                            catch(Exception)
                             {
-                                string message = exe.Message;
                                 continue;
                             }
                             
@@ -115,10 +114,8 @@ namespace CB_Tool
                     }
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string message = ex.Message;
-
                 }
                 finally
                 {
